@@ -9,14 +9,16 @@ namespace KNmFamvcBD.Tests
 {
     public class KNmFamvcTests : IDisposable
     {
-        const string Direccion = "net.tcp://localhost:8623";
-        static ServiceHost host;
+        static int puerto = 8623;
+        readonly string Direccion = "net.tcp://localhost:" + puerto++;
+        ServiceHost host;
 
         readonly List<KNmFamvc> clientes = new List<KNmFamvc>();
         object data_out, owner;
         string error;
 
-        static KNmFamvcTests()
+        // A host of its own for each test: Mono's listener can lose a new connection while it drops a closed one.
+        public KNmFamvcTests()
         {
             host = KNmFamvcWCF.Abrir(Direccion);
         }
@@ -24,6 +26,7 @@ namespace KNmFamvcBD.Tests
         public void Dispose()
         {
             clientes.ForEach(c => c.Dispose());
+            host.Close();
         }
 
         // Each client is used as soon as it is made: Mono's server waits on a connection that has not yet spoken.
