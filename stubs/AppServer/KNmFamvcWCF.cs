@@ -79,6 +79,8 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Sesion();
+            if (CommandText == null)
+                throw new FaultException("CommandText nulo");
             object[] rta;
             lock (filas)
             {
