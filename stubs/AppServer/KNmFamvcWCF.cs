@@ -24,7 +24,7 @@ namespace AppServer
         public static ServiceHost Abrir(string direccion)
         {
             ServiceHost host = new ServiceHost(typeof(KNmFamvcWCF), new Uri(direccion));
-            KnownTypesBehavior.Aplicar(host.AddServiceEndpoint(typeof(IKNmFamvcWCF), new NetTcpBinding(SecurityMode.None), "KNmFamvcWCF"));
+            KnownTypesBehavior.Aplicar(host.AddServiceEndpoint(typeof(IKNmFamvcWCF), new NetTcpBinding(SecurityMode.Transport), "KNmFamvcWCF"));
             host.Open();
             return host;
         }
