@@ -12,7 +12,7 @@ namespace KNmFamvcBD
     [ComVisible(true)]
     public interface IProgramClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string direccion, string servicio);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -43,7 +43,7 @@ namespace KNmFamvcBD
         IKNmFamvcWCF com = null;
 
         private object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_direccion, g_servicio;
 
         public KNmFamvc()
         {
@@ -53,16 +53,16 @@ namespace KNmFamvcBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string direccion, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<IKNmFamvcWCF>(valueA, valueB).Channel;
+            g_direccion = direccion;
+            g_servicio = servicio;
+            com = new KactusDiscovery.ServiceWrapper<IKNmFamvcWCF>(direccion, servicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
