@@ -73,10 +73,10 @@ namespace KNmFamvcBD
         {
             if (com != null)
             {
-                if (((System.ServiceModel.IClientChannel)(com)).State == CommunicationState.Faulted)
-                    ((System.ServiceModel.IClientChannel)(com)).Abort();
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                    ((IClientChannel)com).Abort();
                 else
-                    ((System.ServiceModel.IClientChannel)(com)).Close();
+                    ((IClientChannel)com).Close();
             }
         }
 
@@ -310,9 +310,8 @@ namespace KNmFamvcBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_data_in2 = (object[])p_data_in;
                 object[] p_data_out2;
-                int rta = com.ProgramLogin(p_data_in2, out p_data_out2, out p_txtError);
+                int rta = com.ProgramLogin((object[])p_data_in, out p_data_out2, out p_txtError);
                 p_data_out = p_data_out2;
                 return rta;
             }
@@ -431,9 +430,8 @@ namespace KNmFamvcBD
         {
             try
             {
-                object[] pArrPrograma2 = (object[])pArrPrograma;
                 object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
             catch (FaultException Ex)
@@ -458,9 +456,7 @@ namespace KNmFamvcBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                int rta = com.GenerarRMT(pDataIN2);
-                return rta;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException Ex)
             {
@@ -484,8 +480,7 @@ namespace KNmFamvcBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN2);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException Ex)
             {
@@ -509,9 +504,8 @@ namespace KNmFamvcBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return rta;
             }
@@ -522,18 +516,16 @@ namespace KNmFamvcBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return rta;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return rta;
             }
